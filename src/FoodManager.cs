@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class FoodManager : MonoBehaviour {
+	
+	private Vector3 place;
+	private Vector3 rand;
+	private int gridSize;
+	private bool success;
+	
+	void Start () {
+		gridSize = GameObject.Find("Player").GetComponent<Player>().gridSize;
+		placement();
+	}
+	
+	void Update () {
+		transform.GetChild(0).transform.Rotate(Vector3.one * Time.deltaTime * 20);
+	}
+	
+	public void placement() {
+		bool done = false;
+		
+		while (!done) {
+			// Random.Range with ints excludes the upper bound, so with gridSize 10 each axis is
+			// -5..4 and never the top layer.
+			rand = new Vector3(Mathf.Round(Random.Range(-gridSize/2, gridSize/2)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2)));
+			success = true;
+			// Retries until the cell holds no trail block or wall; loops forever if every cell is
+			// taken.
+			foreach (GameObject toRemove in GameObject.FindGameObjectsWithTag("Finish")) {
+				if (rand == toRemove.transform.position) {
+					success = false;
+					break;
+				}
+			}
+			done = success;
+		}
+		done = false;
+		transform.position = rand;
+	}
+}
