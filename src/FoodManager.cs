@@ -20,9 +20,9 @@ public class FoodManager : MonoBehaviour {
 		bool done = false;
 		
 		while (!done) {
-			// Random.Range with ints excludes the upper bound, so with gridSize 10 each axis is
-			// -5..4 and never the top layer.
-			rand = new Vector3(Mathf.Round(Random.Range(-gridSize/2, gridSize/2)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2)));
+			// Random.Range with ints excludes the upper bound, so the bound is gridSize/2 + 1 to take in
+			// the top layer: with gridSize 10 each axis is -5..5.
+			rand = new Vector3(Mathf.Round(Random.Range(-gridSize/2, gridSize/2 + 1)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2 + 1)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2 + 1)));
 			success = true;
 			// Retries until the cell holds no trail block or wall; loops forever if every cell is
 			// taken.

@@ -11,8 +11,8 @@ public class GridManager : MonoBehaviour {
 	}
 	
 	void Update () {
-		// Finding the Player component checks the run is still live; it is disabled on death.
-		if (Vector3.Distance(GameObject.Find("Player").transform.position, transform.position) >= 1 && Vector3.Distance(GameObject.Find("Player").transform.position, transform.position) <= 2 && GameObject.Find("Player").GetComponent<Player>() != null) {
+		// An enabled Player component means the run is still live; it is disabled on death.
+		if (Vector3.Distance(GameObject.Find("Player").transform.position, transform.position) >= 1 && Vector3.Distance(GameObject.Find("Player").transform.position, transform.position) <= 2 && GameObject.Find("Player").GetComponent<Player>().enabled) {
 			GetComponent<MeshRenderer>().enabled = true;
 		} else {
 			GetComponent<MeshRenderer>().enabled = false;
