@@ -54,8 +54,11 @@ public class GameTests {
 		return run("frames 152");
 	}
 
-	static Vector3 head () {
-		return GameObject.Find("Player").transform.position;
+	// Clicks option buttons through the pause and options screens, then resumes.
+	static void options (params string[] buttons) {
+		run("button Cancel", "frames 1", "click options");
+		run(buttons.Select(b => "click " + b).ToArray());
+		run("click goBack", "click resume");
 	}
 
 	[Fact]
@@ -70,9 +73,8 @@ public class GameTests {
 		Assert.Contains("GameUI[Highscore: 7, Score: 0, 2]", run("frames 50"));
 		Assert.Contains("GameUI[Highscore: 7, Score: 0, 1]", run("frames 50"));
 		Assert.Equal(2, AudioSource.played);
-		Assert.Contains("GameUI[Highscore: 7, Score: 0] ", run("frames 50"));
+		Assert.Contains("head (0, 0, 0) heading (0, 0, 1) | blocks 0 | food (-5, 5, -5) | speed 5 | screens GameUI[Highscore: 7, Score: 0] ", run("frames 50"));
 		Assert.Equal(3, AudioSource.played);
-		Assert.Equal(Vector3.zero, head());
 		Assert.Contains("head (0, 0, 1) heading (0, 0, 1)", run("frames 10"));
 	}
 
@@ -93,7 +95,7 @@ public class GameTests {
 		Assert.Contains("heading (0, 0, 1)", run("key a", "frames 1"));
 		Assert.Contains("heading (0, 1, 0)", run("key w", "frames 1"));
 		Assert.Contains("heading (0, 0, 1)", run("key s", "frames 1"));
-		run("button Cancel", "frames 1", "click options", "click vertical", "click goBack", "click resume");
+		options("vertical");
 		Assert.Contains("heading (0, -1, 0)", run("key w", "frames 1"));
 	}
 
@@ -154,8 +156,7 @@ public class GameTests {
 		Assert.Contains("screens Pause[]", paused);
 		Assert.Contains("cursor system", paused);
 		Assert.Equal(0, Time.timeScale);
-		countdown();
-		Assert.Equal(Vector3.zero, head());
+		Assert.Contains("Game 0.04s | head (0, 0, 0)", countdown());
 		Assert.Contains("screens GameUI", run("pad Action2", "frames 1"));
 		Assert.Equal(1, Time.timeScale);
 		run("button Cancel", "frames 1", "click options");
@@ -194,7 +195,7 @@ public class GameTests {
 
 	[Fact]
 	public void CamerasFollowTheOptionAndTheThirdRisesWithinItsClamp () {
-		run("button Cancel", "frames 1", "click options", "click cameraMode", "click goBack", "click resume");
+		options("cameraMode");
 		Assert.Contains("camera Third, third at 9", run("axis 1 mouse y", "frames 50"));
 		run("axis 0 mouse y", "frames 101");
 		Assert.Contains("head (0, 0, 1.1)", run("frames 10"));
@@ -206,7 +207,7 @@ public class GameTests {
 
 	[Fact]
 	public void DotsShowNextToTheHead () {
-		run("button Cancel", "frames 1", "click options", "click showDots", "click goBack", "click resume");
+		options("showDots");
 		Assert.Contains("dots 32", run("frames 2"));
 	}
 
@@ -242,11 +243,13 @@ public class GameTests {
 	[Fact]
 	public void SensitivitySetsTheStickAndHandThresholds () {
 		Assert.Contains("heading (0, 0, 1)", run("pad LeftStickX 0.4", "frames 1"));
-		run("pad LeftStickX 0", "button Cancel", "frames 1", "click options", "click sensitivity", "click goBack", "click resume");
+		run("pad LeftStickX 0");
+		options("sensitivity");
 		Assert.Contains("heading (1, 0, 0)", run("pad LeftStickX 0.4", "frames 1"));
 		run("pad LeftStickX 0", "sensor on", "hand -0.7 -1 0", "frames 1");
 		Assert.Contains("heading (0, 0, -1)", run("hand 0 -1 0", "frames 1", "hand -0.7 -1 0", "frames 1"));
-		run("hand 0 -1 0", "button Cancel", "frames 1", "click options", "click sensitivity", "click goBack", "click resume");
+		run("hand 0 -1 0");
+		options("sensitivity");
 		Assert.Contains("heading (0, 0, -1)", run("hand -0.7 -1 0", "frames 1"));
 	}
 
@@ -300,14 +303,14 @@ public class GameTests {
 
 	[Fact]
 	public void DotsHideWhenTheRunEnds () {
-		run("button Cancel", "frames 1", "click options", "click showDots", "click goBack", "click resume");
+		options("showDots");
 		countdown();
 		Assert.Contains("dots 0", run("frames 60"));
 	}
 
 	[Fact]
 	public void AudioOffSilencesEverySound () {
-		run("button Cancel", "frames 1", "click options", "click audioToggle", "click audioToggle", "click goBack", "click resume");
+		options("audioToggle", "audioToggle");
 		countdown();
 		food(0, 0, 2);
 		Assert.Contains("screens Dead[New Highscore: 1]", run("frames 80"));
