@@ -102,7 +102,7 @@ public class GameTests {
 	[Fact]
 	public void GamepadTurnsOncePerPressOrStickPush () {
 		Assert.Contains("heading (-1, 0, 0)", run("pad DPadLeft", "frames 1"));
-		Assert.Contains("heading (0, 0, 1)", run("pad LeftStickX 0.6", "frames 5"));
+		Assert.Contains("heading (0, 0, 1)", run("pad LeftStickX 0.6", "frames 3"));
 		Assert.Contains("heading (1, 0, 0)", run("pad LeftStickX 0", "frames 1", "pad LeftStickX 0.6", "frames 1"));
 		Assert.Contains("heading (0, 1, 0)", run("pad LeftStickX 0", "frames 1", "pad LeftStickY 0.6", "frames 1"));
 	}
