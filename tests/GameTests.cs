@@ -54,6 +54,15 @@ public class GameTests {
 		return run("frames 152");
 	}
 
+	// Runs out the countdown, has the head eat a food two cells ahead and puts the next one out of
+	// the way.
+	static void eat () {
+		countdown();
+		food(0, 0, 2);
+		run("frames 13");
+		food(-5, 5, -5);
+	}
+
 	// Clicks option buttons through the pause and options screens, then resumes.
 	static void options (params string[] buttons) {
 		run("button Cancel", "frames 1", "click options");
@@ -137,9 +146,8 @@ public class GameTests {
 
 	[Fact]
 	public void DeathOnAWallSavesTheNewHighscoreAndExplodesTheTrail () {
-		countdown();
-		food(0, 0, 2);
-		string dead = run("frames 80");
+		eat();
+		string dead = run("frames 67");
 		Assert.Contains("head (0, 0, 5)", dead);
 		Assert.Contains("screens Dead[New Highscore: 1]", dead);
 		Assert.Contains("blocks 0", dead);
@@ -234,9 +242,8 @@ public class GameTests {
 	public void EqualingTheHighscoreIsNoNewHighscore () {
 		PlayerPrefs.SetInt("highscore", 1);
 		begin();
-		countdown();
-		food(0, 0, 2);
-		Assert.Contains("screens Dead[Final Score: 1]", run("frames 80"));
+		eat();
+		Assert.Contains("screens Dead[Final Score: 1]", run("frames 67"));
 		Assert.Equal(1, PlayerPrefs.GetInt("highscore"));
 	}
 
@@ -311,9 +318,8 @@ public class GameTests {
 	[Fact]
 	public void AudioOffSilencesEverySound () {
 		options("audioToggle", "audioToggle");
-		countdown();
-		food(0, 0, 2);
-		Assert.Contains("screens Dead[New Highscore: 1]", run("frames 80"));
+		eat();
+		Assert.Contains("screens Dead[New Highscore: 1]", run("frames 67"));
 		Assert.Equal(0, AudioSource.played);
 	}
 }
