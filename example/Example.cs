@@ -176,11 +176,17 @@ public static class Example {
 			}
 			return true;
 		case "axis":
+			if (words.Length < 3) {
+				return false;
+			}
 			Input.axes[string.Join(" ", words.Skip(2))] = number(words[1]);
-			return words.Length > 2;
+			return true;
 		case "sensor":
+			if (words[1] != "on" && words[1] != "off") {
+				return false;
+			}
 			Controller.plugged = words[1] == "on";
-			return words[1] == "on" || words[1] == "off";
+			return true;
 		case "hand":
 			Hand hand = words[1] == "none" ? null : new Hand { PalmNormal = new Vector(number(words[1]), number(words[2]), number(words[3])) };
 			Controller.hands.Clear();
