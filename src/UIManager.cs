@@ -85,10 +85,12 @@ public class UIManager : MonoBehaviour {
 		if ((js.Action2.WasPressed || Input.GetButtonDown("Cancel")) && Application.loadedLevelName == "Game" && !dead && (!forAirspace || !controller.IsConnected || controller.Frame().Hands.Count > 0)) {
 			if (!paused) {
 				onPause();
-			} else if (paused && !inOptions && GameObject.Find("Canvas/PlugIn") == null) {
+			} else if (paused && !inOptions && !aboutScreen.activeSelf && GameObject.Find("Canvas/PlugIn") == null) {
 				resume();
 			} else if (paused && inOptions) {
 				goBack ();
+			} else if (paused && aboutScreen.activeSelf) {
+				aboutBack ();
 			}
 		}
 	}

@@ -188,6 +188,8 @@ public class GameTests {
 		run("button Cancel", "frames 1");
 		Assert.Contains("screens About[] ", run("click about"));
 		Assert.Contains("screens Pause[] ", run("click aboutBack"));
+		run("click about");
+		Assert.Contains("screens Pause[] ", run("button Cancel", "frames 1"));
 	}
 
 	[Fact]
