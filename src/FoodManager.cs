@@ -26,8 +26,8 @@ public class FoodManager : MonoBehaviour {
 			success = true;
 			// Retries until the cell holds no trail block or wall; loops forever if every cell is
 			// taken.
-			foreach (GameObject toRemove in GameObject.FindGameObjectsWithTag("Finish")) {
-				if (rand == toRemove.transform.position) {
+			foreach (GameObject obstacle in GameObject.FindGameObjectsWithTag("Finish")) {
+				if (rand == obstacle.transform.position) {
 					success = false;
 					break;
 				}
