@@ -2,7 +2,6 @@ using UnityEngine;
 
 public class FoodManager : MonoBehaviour {
 	
-	private Vector3 place;
 	private Vector3 rand;
 	private int gridSize;
 	private bool success;
@@ -22,7 +21,7 @@ public class FoodManager : MonoBehaviour {
 		while (!done) {
 			// Random.Range with ints excludes the upper bound, so the bound is gridSize/2 + 1 to take in
 			// the top layer: with gridSize 10 each axis is -5..5.
-			rand = new Vector3(Mathf.Round(Random.Range(-gridSize/2, gridSize/2 + 1)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2 + 1)), Mathf.Round(Random.Range(-gridSize/2, gridSize/2 + 1)));
+			rand = new Vector3(Random.Range(-gridSize/2, gridSize/2 + 1), Random.Range(-gridSize/2, gridSize/2 + 1), Random.Range(-gridSize/2, gridSize/2 + 1));
 			success = true;
 			// Retries until the cell holds no trail block or wall; loops forever if every cell is
 			// taken.
@@ -34,7 +33,6 @@ public class FoodManager : MonoBehaviour {
 			}
 			done = success;
 		}
-		done = false;
 		transform.position = rand;
 	}
 }

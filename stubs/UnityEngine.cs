@@ -336,7 +336,6 @@ namespace UnityEngine {
 	public static class Mathf {
 		// Halves round to even, as in Unity.
 		public static int RoundToInt (float f) { return (int)Math.Round(f); }
-		public static float Round (float f) { return (float)Math.Round(f); }
 		public static int FloorToInt (float f) { return (int)Math.Floor(f); }
 		public static float Pow (float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Clamp (float value, float min, float max) { return Math.Clamp(value, min, max); }
